@@ -12,11 +12,10 @@ using UnityEngine.UI;
 using displayUtils;
 using UnityEngine.Purchasing;
 
-using Tile = game.Tile;
-using ThemeType = data.DataManager.ThemeType;
 
 internal class Main : MonoBehaviour {
     public const bool TEST_MODE = false;
+    internal const string token = "YOUR_FUNCTIONS_TOKEN";
 
     private bool _firstInternetCheck = true;
 

@@ -6,8 +6,6 @@ using TMPro;
 using utils;
 using ui;
 using ui.display;
-using ui.menu.panels;
-using ui.menu.blocks;
 using game;
 using game.entities;
 using data;

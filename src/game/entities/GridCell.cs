@@ -4,11 +4,7 @@ using DG.Tweening;
 using TMPro;
 using utils;
 using ui;
-using ui.menu;
-using ui.menu.panels;
 using ui.display;
-using ui.menu.blocks;
-using game.parts;
 
 namespace game.entities
 {

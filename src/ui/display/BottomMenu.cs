@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using ui;
 using data;
 using DG.Tweening;

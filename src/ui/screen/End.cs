@@ -30,7 +30,7 @@ namespace ui.screen
         {
             base.Start();
 
-            _bestScoreTextFront = _bestScoreText.textUI.textFront;
+            _bestScoreTextFront = ((TextWithBg)_bestScoreText.textUI).textFront;
             _bestScoreText.GetComponent<LocalTranslator>().OnLanguageChanged += () => ChangeBestScoreText();
 
             _btnRePlay.onClick.AddListener(() =>

@@ -159,7 +159,7 @@ namespace ui.screen
         {
             // Only one mission pop-up at a time; a later mission while one is visible is dropped.
             if (_missionPopUp.activeSelf) return;            
-            _missionPopUp.GetComponentInChildren<TextMeshProUGUI>().text = MissionManager.GetLocalizationItemByType(missionItem.type)
+            _missionPopUp.GetComponentInChildren<TextMeshProUGUI>().text = game.MissionManager.GetLocalizationItemByType(missionItem.type)
             .Format(new string[] { missionItem.reach.ToString() });
             _missionPopUp.SetActive(true);
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ui.display;
-using ui.popup;
 using data;
 using DG.Tweening;
 

@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using data;
 using DG.Tweening;
 using displayUtils;
-using observer;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using data;
-using observer;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using data;
-using observer;
 using DG.Tweening;
 using ui.display;
 using displayUtils;

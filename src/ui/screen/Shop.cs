@@ -1,6 +1,5 @@
 using data;
 using DG.Tweening;
-using observer;
 using UnityEngine;
 using UnityEngine.UI;
 using utils;
