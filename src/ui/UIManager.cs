@@ -54,11 +54,18 @@ namespace ui {
             _overlayBg.gameObject.SetActive(false);
         }
 
+        /// <summary>
+        /// The screens wake only now that the data is loaded; each hides itself in its Start, and
+        /// Landing shows once they have.
+        /// </summary>
         internal void FinalStart() {
             isReady = true;
+            foreach(ScreenBase screen in _screens.Values) {
+                screen.gameObject.SetActive(true);
+            }
             LocalTranslator.ChangeLanguages();
             NightColorTheme.ChangeColorModes(DataManager.data.settings_nightMode, false);
-            Screen("Landing");
+            Utils.WaitAndRun(0, () => Screen("Landing"), this);
         }
 
         /// <summary>

@@ -9,7 +9,8 @@ namespace utils {
     /// </summary>
     internal class AuthHelper {
         internal enum AUTH_TYPE { Facebook, Google }
-        internal enum AUTH_RESULT { Success, Fail, FailSignEmailExists }
+        // Fail first: a result that nothing set reads as a failure.
+        internal enum AUTH_RESULT { Fail, Success, FailSignEmailExists }
 
         internal class User {
             internal readonly string userId, displayName;
