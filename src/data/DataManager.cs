@@ -77,14 +77,14 @@ namespace data {
                 return;
             }
             Task<DataSnapshot> get = userRef.GetValueAsync();
-            WhenCompleted(get, () => {
+            Utils.WhenCompleted(get, () => {
                 if (get.IsFaulted || get.IsCanceled) {
                     done(false);
                     return;
                 }
                 if (!get.Result.Exists) {
                     Task set = userRef.SetRawJsonValueAsync(JsonUtility.ToJson(data));
-                    WhenCompleted(set, () => done(set.Status == TaskStatus.RanToCompletion));
+                    Utils.WhenCompleted(set, () => done(set.Status == TaskStatus.RanToCompletion));
                     return;
                 }
                 ProfileData server = JsonUtility.FromJson<ProfileData>(get.Result.GetRawJsonValue());
@@ -121,17 +121,6 @@ namespace data {
             if (data.settings_cloudSave && AuthHelper.me.user != null) {
                 userRef.SetRawJsonValueAsync(json);
             }
-        }
-
-        // Polls the task once a frame, so the action runs on the frame thread.
-        static void WhenCompleted(Task task, UnityAction action) {
-            Utils.WaitAndRun(0, () => {
-                if (task.IsCompleted) {
-                    action();
-                } else {
-                    WhenCompleted(task, action);
-                }
-            });
         }
     }
 }

@@ -37,7 +37,7 @@ namespace utils {
         internal void SignIn(AUTH_TYPE type, Action<AUTH_RESULT> callback) {
             Credential credential = type == AUTH_TYPE.Facebook ? FacebookAuthProvider.GetCredential() : GoogleAuthProvider.GetCredential();
             Task<FirebaseUser> signIn = FirebaseAuth.DefaultInstance.SignInWithCredentialAsync(credential);
-            WhenCompleted(signIn, () => {
+            Utils.WhenCompleted(signIn, () => {
                 if (signIn.Status != TaskStatus.RanToCompletion) {
                     callback(AUTH_RESULT.Fail);
                     return;
@@ -50,17 +50,6 @@ namespace utils {
         internal void SignOut() {
             FirebaseAuth.DefaultInstance.SignOut();
             user = null;
-        }
-
-        // Polls the task once a frame, so the action runs on the frame thread.
-        static void WhenCompleted(Task task, UnityAction action) {
-            Utils.WaitAndRun(0, () => {
-                if (task.IsCompleted) {
-                    action();
-                } else {
-                    WhenCompleted(task, action);
-                }
-            });
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
 using ui;
@@ -34,6 +35,19 @@ namespace utils {
 
         internal static Coroutine WaitFrameEndAndRun(UnityAction action, MonoBehaviour owner = null) {
             return GetOwner(owner).StartCoroutine(Run(new WaitForEndOfFrame(), action));
+        }
+
+        /// <summary>
+        /// Polls the task once a frame, so the action runs on the frame thread.
+        /// </summary>
+        internal static void WhenCompleted(Task task, UnityAction action) {
+            WaitAndRun(0, () => {
+                if(task.IsCompleted) {
+                    action();
+                } else {
+                    WhenCompleted(task, action);
+                }
+            });
         }
 
         private static IEnumerator Run(object wait, UnityAction action) {
