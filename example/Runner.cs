@@ -143,11 +143,12 @@ internal static class Runner {
     // A press and release on the cell, a few frames long so that two make a double tap. While the Hud
     // shows its power-up dots, the tap lands on the cell's dot.
     internal static void Tap(int col, int row) {
-        Transform dot = Scene.canvas.Find("Hud/_cellDots/Dot_" + col + "_" + row);
-        if (dot && dot.gameObject.activeInHierarchy) {
-            EventSystem.current.Click(dot.gameObject);
-            Frame();
-            return;
+        foreach (HudPowerUpCellDot dot in Scene.canvas.Find("Hud/_cellDots").GetComponentsInChildren<HudPowerUpCellDot>()) {
+            if (dot.cell && dot.cell.col == col && dot.cell.row == row && dot.gameObject.activeInHierarchy) {
+                EventSystem.current.Click(dot.gameObject);
+                Frame();
+                return;
+            }
         }
         Vector2 p = ScreenPoint(Game.grid.cells[col, row].transform.position);
         Host.SetMouse(p, true);

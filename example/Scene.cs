@@ -34,11 +34,6 @@ internal static class Scene {
             new GameObject("EventSystem", typeof(EventSystem));
             BuildCanvas();
         });
-        // Hud made a dot per cell from the template (destroyed at the frame's end): name them by cell.
-        foreach (Transform dot in canvas.Find("Hud/_cellDots")) {
-            GridCell cell = dot.GetComponent<HudPowerUpCellDot>().cell;
-            if (cell) dot.name = "Dot_" + cell.col + "_" + cell.row;
-        }
     }
 
     // Sets fields by name, given as name and value pairs; private fields of base classes too.
