@@ -35,6 +35,8 @@ public abstract class GameTest : IDisposable {
     // The game's code threw nothing along the way.
     public void Dispose() {
         Exception[] errors = Host.errors.ToArray();
+        // Hidden overlays drop their handlers from the game's static events, which outlive the scene.
+        if (ui.UIManager.me) ui.UIManager.me.HideAllOverlays();
         Runner.Stop();
         Host.Reset();
         try { Directory.Delete(dataPath, true); } catch (IOException) { }

@@ -103,10 +103,12 @@ namespace ui {
         }
 
         /// <summary>
-        /// Shows a visible screen again so it reads fresh data; a hidden one stays hidden.
+        /// Shows a visible screen again, off and on, so it and its parts read fresh data; a hidden
+        /// one stays hidden.
         /// </summary>
         internal void ReShowScreen(ScreenBase screen) {
             if(screen && screen.gameObject.activeSelf) {
+                screen.gameObject.SetActive(false);
                 screen.Show(false);
             }
         }
