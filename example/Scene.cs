@@ -249,7 +249,7 @@ internal static class Scene {
         Key(Tmp("Title", t), "settingsTitle");
         RectTransform items = UI("_itemsA", t, typeof(CanvasGroup));
         RectTransform credits = UI("_credits", t);
-        foreach (string line in new[] { "FourPlus", "Design and code: the FourPlus team", "Thanks for playing!" })
+        foreach (string line in new[] { "Design and code", "Art and sound", "Thanks for playing!" })
             Tmp("Line", credits, line);
         Set(s, "_btnBack", Btn("_btnBack", t), "_btnCredits", Btn("_btnCredits", t, "credits"), "_credits", credits,
             "_itemsA", items.GetComponent<CanvasGroup>(), "_btnTutorial", Btn("_btnTutorial", items, "tutorial"),
