@@ -79,7 +79,6 @@ namespace UnityEngine.UI {
         readonly List<UIVertex> _verts = new List<UIVertex>();
         readonly List<int> _indices = new List<int>();
         public int currentVertCount => _verts.Count;
-        public int currentIndexCount => _indices.Count;
         public void Clear() { _verts.Clear(); _indices.Clear(); }
         public void AddVert(UIVertex v) => _verts.Add(v);
         public void AddTriangle(int a, int b, int c) => _indices.AddRange(new[] { a, b, c });
@@ -89,7 +88,6 @@ namespace UnityEngine.UI {
         static readonly HashSet<Graphic> _dirty = new HashSet<Graphic>();
         [SerializeField] Color _color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
 
         // The mesh that the last rebuild made.
         [NonSerialized] internal VertexHelper mesh = new VertexHelper();
@@ -119,10 +117,10 @@ namespace UnityEngine.UI {
     }
 
     public struct ColorBlock {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public Color normalColor, highlightedColor, pressedColor, disabledColor;
         public static ColorBlock defaultColorBlock => new ColorBlock {
             normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
+            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
         };
     }
 

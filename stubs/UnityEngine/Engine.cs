@@ -68,8 +68,6 @@ namespace UnityEngine {
         public Color color = Color.white;
     }
 
-    public class Shader : Object { }
-
     public class Material : Object {
         Dictionary<string, Color> _colors = new Dictionary<string, Color>();
         Dictionary<string, float> _floats = new Dictionary<string, float>();
@@ -116,7 +114,6 @@ namespace UnityEngine {
 
         public AnimationState this[string name] => _state;
         public bool isPlaying => _playing != null && _state.time < _playing.length;
-        public string playingClip => isPlaying ? _playing.name : null;
 
         public bool Play() => Play(clip?.name);
         public bool Play(string name) {
@@ -137,8 +134,7 @@ namespace UnityEngine {
     public class AudioSource : Behaviour {
         public static readonly List<string> played = new List<string>();
         public AudioClip clip;
-        public bool loop, mute;
-        public float volume = 1;
+        public bool loop;
         [NonSerialized] float _start = float.NegativeInfinity;
 
         static AudioSource() { Host.Resetting += played.Clear; }
@@ -156,13 +152,12 @@ namespace UnityEngine {
         public float duration = 1;
         [NonSerialized] float _start = float.NegativeInfinity;
         public void Play() => _start = Time.time;
-        public void Stop() => _start = float.NegativeInfinity;
         public bool IsAlive() => Time.time - _start < duration;
     }
 
     public class CanvasGroup : Behaviour {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true;
+        public bool interactable = true;
     }
 
     public class Collider2D : Behaviour { }

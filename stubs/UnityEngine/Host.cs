@@ -229,7 +229,6 @@ namespace UnityEngine {
         static readonly Stopwatch _clock = Stopwatch.StartNew();
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime => time;
         public static float fixedDeltaTime => 0.02f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)_clock.Elapsed.TotalSeconds;

@@ -20,13 +20,13 @@ namespace UnityEngine {
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
-        public static object FromJson(string json, Type type) {
+        static object FromJson(string json, Type type) {
             object obj = Activator.CreateInstance(type, true);
             FromJsonOverwrite(json, obj);
             return obj;
         }
 
-        public static void FromJsonOverwrite(string json, object obj) {
+        static void FromJsonOverwrite(string json, object obj) {
             using (JsonDocument doc = JsonDocument.Parse(json)) ReadFields(doc.RootElement, obj);
         }
 

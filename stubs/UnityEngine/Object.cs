@@ -15,7 +15,6 @@ namespace UnityEngine {
         [NonSerialized] readonly int _id = ++_lastId;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public int GetInstanceID() => _id;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static bool operator ==(Object a, Object b) {
@@ -175,10 +174,6 @@ namespace UnityEngine {
 
         public void StopCoroutine(Coroutine routine) {
             if (routine != null) routine.done = true;
-        }
-
-        public void StopAllCoroutines() {
-            foreach (Coroutine c in Host.coroutines) if (c.owner == this) c.done = true;
         }
     }
 

@@ -4,44 +4,33 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
     public class WWWForm {
         internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-        public void AddField(string name, string value) => fields[name] = value;
     }
 
     public class WWW : IDisposable {
         static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
         volatile bool _done;
 
-        public string url { get; }
         public bool isDone => _done;
         public string text { get; private set; } = "";
-        public byte[] bytes { get; private set; } = new byte[0];
         public string error { get; private set; }
 
-        public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, WWWForm form) {
-            this.url = url;
-            Send(new HttpRequestMessage(HttpMethod.Post, Map(url)) { Content = new FormUrlEncodedContent(form.fields) });
+        public WWW(string url) {
+            Send(new HttpRequestMessage(HttpMethod.Get, Map(url)));
         }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
-            this.url = url;
-            var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Map(url));
-            if (postData != null) req.Content = new ByteArrayContent(postData);
-            if (headers != null) foreach (var h in headers) req.Headers.TryAddWithoutValidation(h.Key, h.Value);
-            Send(req);
+        public WWW(string url, WWWForm form) {
+            Send(new HttpRequestMessage(HttpMethod.Post, Map(url)) { Content = new FormUrlEncodedContent(form.fields) });
         }
 
         void Send(HttpRequestMessage req) {
             Task.Run(async () => {
                 try {
                     HttpResponseMessage res = await _client.SendAsync(req);
-                    bytes = await res.Content.ReadAsByteArrayAsync();
-                    text = Encoding.UTF8.GetString(bytes);
+                    text = await res.Content.ReadAsStringAsync();
                     if (!res.IsSuccessStatusCode) error = (int)res.StatusCode + " " + res.ReasonPhrase;
                 } catch (Exception e) {
                     error = e.Message;
