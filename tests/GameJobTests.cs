@@ -254,17 +254,21 @@ public class GameJobTests : GameTest {
         Assert.Equal(screen == null, Advertisement.shown.Contains("video"));
     }
 
+    // The pop after the swipe's save is kept by the autosave, with no save marked.
     [Fact]
     public void RunningGameIsRestoredOnNextStart() {
         Start();
-        Play();
+        Play("++", "++");
         Swipe("left");
+        Runner.Wait(4);
+        Runner.Tap(0, 0);
+        Runner.Tap(0, 0);
         Runner.Wait(4);
         string[] board = Runner.Board();
         Assert.Empty(Host.errors); // Start clears them
         Start();
         Play();
         Assert.Equal(board, Runner.Board());
-        Assert.Equal(1, D.pg_moveCount);
+        Assert.Equal(new[] { 1, 4 }, new[] { D.pg_moveCount, D.pg_score });
     }
 }

@@ -8,8 +8,9 @@ using utils;
 
 namespace data {
     /// <summary>
-    /// Loads the profile, writes it a few seconds after a change is marked, and keeps the signed-in
-    /// user's copy in the cloud database when cloud save is on.
+    /// Loads the profile; once auto-saving, writes it every few seconds when it has changed, and a few
+    /// seconds after a change is marked. Keeps the signed-in user's copy in the cloud database when
+    /// cloud save is on.
     /// </summary>
     internal static class DataManager {
         const string FILE_NAME = "profile.json";
@@ -20,8 +21,9 @@ namespace data {
         internal static event Action OnUpdated = () => { };
 
         static bool _autoSaving;
-        static bool _marked;
         static bool _saveScheduled;
+        // The profile's JSON as last read or written.
+        static string _savedJson;
 
         static string filePath {
             get { return Path.Combine(Application.persistentDataPath, FILE_NAME); }
@@ -32,11 +34,13 @@ namespace data {
         }
 
         internal static void Load(Action done) {
-            _autoSaving = _marked = _saveScheduled = false;
+            _autoSaving = _saveScheduled = false;
+            _savedJson = null;
             data = null;
             try {
                 if (File.Exists(filePath)) {
-                    data = JsonUtility.FromJson<ProfileData>(File.ReadAllText(filePath));
+                    _savedJson = File.ReadAllText(filePath);
+                    data = JsonUtility.FromJson<ProfileData>(_savedJson);
                 }
             }
             catch (Exception e) {
@@ -51,13 +55,15 @@ namespace data {
 
         internal static void StartAutoSaving() {
             _autoSaving = true;
-            if (_marked) {
-                ScheduleSave();
-            }
+            Utils.WaitAndRun(SAVE_DELAY, AutoSave);
+        }
+
+        static void AutoSave() {
+            Save();
+            Utils.WaitAndRun(SAVE_DELAY, AutoSave);
         }
 
         internal static void MarkForSave() {
-            _marked = true;
             if (_autoSaving) {
                 ScheduleSave();
             }
@@ -104,13 +110,18 @@ namespace data {
             Utils.WaitAndRun(SAVE_DELAY, Save);
         }
 
+        // Writes the profile, with the board of a running game as it stands, when it differs from
+        // what was last read or written.
         static void Save() {
             _saveScheduled = false;
-            if (!_marked) {
+            if (!game.Game.me.stopped) {
+                data.SetCurrentGrid();
+            }
+            string json = JsonUtility.ToJson(data);
+            if (json == _savedJson) {
                 return;
             }
-            _marked = false;
-            string json = JsonUtility.ToJson(data);
+            _savedJson = json;
             try {
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllText(filePath, json);
