@@ -254,21 +254,23 @@ public class GameJobTests : GameTest {
         Assert.Equal(screen == null, Advertisement.shown.Contains("video"));
     }
 
-    // The pop after the swipe's save is kept by the autosave, with no save marked.
+    // A pop and a power-up's removal are kept by the autosave, with no save marked.
     [Fact]
     public void RunningGameIsRestoredOnNextStart() {
         Start();
-        Play("++", "++");
-        Swipe("left");
-        Runner.Wait(4);
+        D.u_coins = 600;
+        Play("++", "++", "..-");
         Runner.Tap(0, 0);
         Runner.Tap(0, 0);
+        Runner.Settle();
+        Tap("Hud/_powerUpRemoveAItem");
+        Runner.Tap(2, 2);
+        Tap("Hud/_powerUpRemoveAItem");
         Runner.Wait(4);
-        string[] board = Runner.Board();
         Assert.Empty(Host.errors); // Start clears them
         Start();
         Play();
-        Assert.Equal(board, Runner.Board());
-        Assert.Equal(new[] { 1, 4 }, new[] { D.pg_moveCount, D.pg_score });
+        Assert.Equal(new string('.', 36), Cells);
+        Assert.Equal(new[] { 1, 4 }, new[] { D.u_coins, D.pg_score });
     }
 }
