@@ -189,6 +189,10 @@ internal static class Scene {
         }
         RectTransform missionPopUp = UI("_missionPopUp", t);
         Tmp("_mission", missionPopUp);
+        // The art's clip plays when the pop-up shows and keys it off at its end.
+        Animation popUpAnim = missionPopUp.gameObject.AddComponent<Animation>();
+        popUpAnim.clip = new AnimationClip("MissionPopUp", 3f) { endsInactive = true };
+        popUpAnim.playAutomatically = true;
         Set(s, "_scoreGain", scoreGain, "_coinGain", coinGain.rectTransform, "_crossCounter", Bar(counter, true), "_cellDots", dots,
             "_cellSelectIco", Hidden(Img("_cellSelectIco", t)).rectTransform, "_hintBox", Hint(t),
             "_endGameWarning", Hidden(Tmp("_endGameWarning", t, "!")).gameObject, "_missionPopUp", Hidden(missionPopUp).gameObject,
@@ -249,8 +253,8 @@ internal static class Scene {
         Key(Tmp("Title", t), "settingsTitle");
         RectTransform items = UI("_itemsA", t, typeof(CanvasGroup));
         RectTransform credits = UI("_credits", t);
-        foreach (string line in new[] { "Design and code", "Art and sound", "Thanks for playing!" })
-            Tmp("Line", credits, line);
+        foreach (string line in new[] { "creditsCode", "creditsArt", "creditsThanks" })
+            Key(Tmp("Line", credits), line);
         Set(s, "_btnBack", Btn("_btnBack", t), "_btnCredits", Btn("_btnCredits", t, "credits"), "_credits", credits,
             "_itemsA", items.GetComponent<CanvasGroup>(), "_btnTutorial", Btn("_btnTutorial", items, "tutorial"),
             "_btnDifficulty", Toggle<DifficultyButton>("_btnDifficulty", items, "easyMode", true),
@@ -261,15 +265,20 @@ internal static class Scene {
             "_btnCloudSave", Toggle<ToggleTransform>("_btnCloudSave", items, "cloudSave", true));
     }
 
-    // A row with its label and the toggle, whose base and toggled objects say its state; a row that
-    // Settings dims while a game runs has its own CanvasGroup.
-    static T Toggle<T>(string name, Transform parent, string key, bool dims = false, string off = "off", string on = "on") where T : ToggleTransform {
+    // A row with its label and the toggle, whose base and toggled objects say its state (off and on
+    // unless named); a row that Settings dims while a game runs has its own CanvasGroup.
+    static T Toggle<T>(string name, Transform parent, string key, bool dims = false, string off = null, string on = null) where T : ToggleTransform {
         RectTransform row = UI(key, parent);
         if (dims) row.gameObject.AddComponent<CanvasGroup>();
         Key(Tmp("Label", row), key);
         T toggle = Btn<T>(name, row);
         Transform t = toggle.transform;
-        Set(toggle, "_baseObject", Tmp("Off", t, off).rectTransform, "_toggleObject", Hidden(Tmp("On", t, on)).rectTransform);
+        TextMeshProUGUI offText = Tmp("Off", t, off), onText = Tmp("On", t, on);
+        if (off == null) {
+            Key(offText, "off");
+            Key(onText, "on");
+        }
+        Set(toggle, "_baseObject", offText.rectTransform, "_toggleObject", Hidden(onText).rectTransform);
         if (toggle is DifficultyButton)
             Set(toggle, "_selBgNormal", UI("_selBgNormal", t, typeof(CanvasGroup)), "_selBgEasy", UI("_selBgEasy", t, typeof(CanvasGroup)));
         return toggle;
@@ -391,8 +400,11 @@ internal static class Scene {
         RectTransform rt = UI("BottomMenu", parent);
         rt.sizeDelta = new Vector2(1080, 200);
         BottomMenu menu = rt.gameObject.AddComponent<BottomMenu>();
-        foreach (string button in new[] { "_btnHome", "_btnSettings", "_btnMissions", "_btnShop", "_btnBoards" })
-            Set(menu, button, Btn(button, rt));
+        // Each swaps its base child for its pressed one while pressed.
+        foreach (string button in new[] { "_btnHome", "_btnSettings", "_btnMissions", "_btnShop", "_btnBoards" }) {
+            ButtonTransform b = Btn<ButtonTransform>(button, rt);
+            Set(menu, button, Set(b, "_baseObject", Img("Base", b.transform).rectTransform, "_pressedObject", Img("Pressed", b.transform).rectTransform));
+        }
         Set(menu, "_unclaimedText", Tmp("_unclaimedText", Img("UnclaimedBadge", rt).transform), "_shopBadge", Tmp("_shopBadge", rt, "!").gameObject);
         return rt;
     }

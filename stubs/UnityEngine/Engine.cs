@@ -97,6 +97,8 @@ namespace UnityEngine {
 
     public class AnimationClip : Object {
         public float length;
+        // Set for a clip that keys its object inactive at its end.
+        public bool endsInactive;
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
     }
 
@@ -105,9 +107,11 @@ namespace UnityEngine {
         public float time { get { return Time.time - start; } set { start = Time.time - value; } }
     }
 
-    // Keeps the time of the clip that plays; nothing is drawn.
-    public class Animation : Behaviour {
+    // Keeps the time of the clip that plays; nothing is drawn. With playAutomatically it plays its
+    // clip when enabled; a clip that ends inactive turns the object off at its end.
+    public class Animation : MonoBehaviour {
         public AnimationClip clip;
+        public bool playAutomatically;
         public List<AnimationClip> clips = new List<AnimationClip>();
         [NonSerialized] AnimationClip _playing;
         [NonSerialized] AnimationState _state = new AnimationState();
@@ -123,6 +127,16 @@ namespace UnityEngine {
         }
         public void Stop() => _playing = null;
         public void Sample() { }
+
+        void OnEnable() {
+            if (playAutomatically) Play();
+        }
+
+        void Update() {
+            if (_playing == null || !_playing.endsInactive || isPlaying) return;
+            _playing = null;
+            gameObject.SetActive(false);
+        }
     }
 
     public class AudioClip : Object {
