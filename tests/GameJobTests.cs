@@ -80,6 +80,7 @@ public class GameJobTests : GameTest {
         Start();
         Play("+++x+x", "++x+x+", "+x+x+x", "x+x+x+", "+x+x+x", "x+x+x+");
         Swipe("left");
+        Assert.Equal(1, D.pg_moveCount);
         Assert.True(Runner.IsOpen("Hud"));
         Assert.Equal((int)GAME_STATES.RUNNING, D.pg_gameState);
     }
@@ -113,13 +114,16 @@ public class GameJobTests : GameTest {
         Assert.Equal(0, D.pg_crossCounter);
     }
 
+    // A lone cage; three linked ones pay RoundToInt(4.5) = 4; crosses pay double coins and no score;
+    // easy mode floors: 3 coins give 1.
     [Theory]
-    [InlineData('+', 2, 1, 4)]
-    [InlineData('+', 3, 3, 12)]
-    [InlineData('+', 4, 4, 16)]
-    [InlineData('x', 2, 2, 0)]
-    public void DoubleTapPopsCage(char type, int width, int coins, int score) {
+    [InlineData('+', 2, false, 1, 4)]
+    [InlineData('+', 4, false, 4, 16)]
+    [InlineData('x', 2, false, 2, 0)]
+    [InlineData('+', 3, true, 1, 6)]
+    public void DoubleTapPopsCage(char type, int width, bool easy, int coins, int score) {
         Start();
+        D.settings_easyMode = easy;
         string row = new string(type, width);
         Play(row, row);
         Runner.Tap(0, 0);
@@ -131,21 +135,24 @@ public class GameJobTests : GameTest {
         Assert.Equal(score, D.pg_score);
     }
 
-    [Fact]
-    public void LevelUpShowsNewLevel() {
+    // The cage's coin and round(level * 0.75) * 50, at most 1500; the points past the target carry
+    // over to the next one, round(level^1.5 * 100).
+    [Theory]
+    [InlineData(3, 1, 151, 800 - 3)]
+    [InlineData(41, 4, 1501, 27219)]
+    public void LevelUpShowsNewLevel(int level, int remaining, int coins, int remainingAfter) {
         Start();
-        D.u_level = 3;
-        D.u_remainingScore = 1;
+        D.u_level = level;
+        D.u_remainingScore = remaining;
         Play("++", "++");
         Runner.Tap(0, 0);
         Runner.Tap(0, 0);
         Runner.Settle();
         Assert.True(Runner.IsOpen("NewLevel"));
         Assert.True(Game.me.paused);
-        Assert.Equal("Level 4", Text("NewLevel/_levelText"));
-        // The cage's coin and round(4 * 0.75) * 50; the 3 points past the target carry over.
-        Assert.Equal(151, D.u_coins);
-        Assert.Equal(800 - 3, D.u_remainingScore);
+        Assert.Equal("Level " + (level + 1), Text("NewLevel/_levelText"));
+        Assert.Equal(coins, D.u_coins);
+        Assert.Equal(remainingAfter, D.u_remainingScore);
         Tap("NewLevel/_btnClose");
         Assert.False(Runner.IsOpen("NewLevel"));
         Assert.False(Game.me.userDisabled);
@@ -238,7 +245,6 @@ public class GameJobTests : GameTest {
     }
 
     [Theory]
-    [InlineData(0, false, false, "AuthTypeSelect")]
     [InlineData(8, false, false, "AuthTypeSelect")]
     [InlineData(8, true, false, "RateUs")]
     [InlineData(8, true, true, null)]

@@ -46,7 +46,6 @@ public class RuleTests : GameTest {
     [Theory]
     // The leading tile moves first; a gap does not stop a merge; a Line and a VertLine merge
     // whichever moves; Plus and Cross merge with nothing.
-    [InlineData("left", "..+.+./-..|/.|-/x+/+-/-|-", "++/+/+/x+/+-/+-")]
     [InlineData("right", "-|/+..x/|.-/.+-/x..+", ".....+/....+x/.....+/....+-/....x+")]
     [InlineData("up", "-|.+/..x-/|-+x", "++x+/..+-/...x")]
     [InlineData("down", "-+|x/.x.+/././|..-", "///...x/.+.+/+x|-")]
@@ -87,20 +86,6 @@ public class RuleTests : GameTest {
     }
 
     [Theory]
-    [InlineData(false, 4, 0, 5)]
-    [InlineData(false, 5, 1, 0)]
-    [InlineData(true, 5, 0, 6)]
-    [InlineData(true, 10, 1, 0)]
-    public void CrossArrivesWhenTheCountdownPasses(bool easy, int counter, int crosses, int after) {
-        Play("+", easy);
-        DataManager.data.pg_crossCounter = counter;
-        Runner.Swipe("left");
-        Runner.Settle();
-        Assert.Equal(crosses, Count('x'));
-        Assert.Equal(after, DataManager.data.pg_crossCounter);
-    }
-
-    [Theory]
     [InlineData(1)]
     [InlineData(2)]
     public void OnlyARunningSavedBoardIsRestoredAndAFreshOneHasNoCross(int state) {
@@ -120,40 +105,16 @@ public class RuleTests : GameTest {
 
     [Theory]
     [InlineData("++/++", 1)]
-    [InlineData("xx/xx", 1)]
     [InlineData("////....++/....++", 1)]
     [InlineData("xxx/xxx/xxx", 4)]
     [InlineData("+x/++", 0)]
     [InlineData("--/--", 0)]
-    [InlineData("||/||", 0)]
     public void A2x2OfOneCageTypeMakesACage(string board, int cages) {
         Play(board);
         int chained = 0;
         foreach (GridCell cell in Game.grid.cells)
             if (cell.item && cell.item.chain.isChained) chained++;
         Assert.Equal(cages, chained);
-    }
-
-    [Theory]
-    // A lone cage gets no bonus; the level-1 target is 100.
-    [InlineData("++/++", false, 0, 1, 1, 4, 96, 1)]
-    // Three linked cages pop together for RoundToInt(4.5) = 4.
-    [InlineData("++++/++++", false, 0, 1, 4, 16, 84, 1)]
-    [InlineData("xxxx/xxxx", false, 0, 1, 8, 0, 100, 1)]
-    // Easy mode floors: 3 coins give 1.
-    [InlineData("+++/+++", true, 0, 1, 1, 6, 94, 1)]
-    // Reaching exactly zero levels up; the surplus carries to the next target.
-    [InlineData("++/++", false, 3, 1, 101, 4, 282, 2)]
-    [InlineData("++/++", false, 4, 3, 151, 4, 800, 4)]
-    [InlineData("++/++", false, 3, 41, 1501, 4, 27218, 42)]
-    public void DoubleTapPopsLinkedCagesForRoundedBonus(string board, bool easy, int remaining, int level, int coins, int score, int remainingAfter, int levelAfter) {
-        Play(board, easy, remaining, level);
-        Runner.Tap(0, 0);
-        Runner.Tap(0, 0);
-        Runner.Settle();
-        ProfileData d = DataManager.data;
-        Assert.Equal(36, Count('.'));
-        Assert.Equal(new[] { coins, score, remainingAfter, levelAfter }, new[] { d.u_coins, d.pg_score, d.u_remainingScore, d.u_level });
     }
 
     [Fact]

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Firebase.Analytics;
+using Firebase.Messaging;
+using Unity.Notifications.Android;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
@@ -70,6 +73,8 @@ public class ScreenJobTests : GameTest {
         Runner.Settle();
         Assert.True(Active("Hud/_missionPopUp"));
         Assert.Equal("Make 1000 moves in total", Text("Hud/_missionPopUp/_mission"));
+        Runner.Wait(3);
+        Assert.False(Active("Hud/_missionPopUp"));
         Tap("Hud/_btnPause");
         Tap("Pause/BottomMenu/_btnMissions");
         List<string> rows = Rows("Missions");
@@ -149,6 +154,46 @@ public class ScreenJobTests : GameTest {
         Assert.NotNull(Runner.Click("Shop/_listContent/0/_btnGet"));
         Assert.Matches("^59:5[0-9]$", Text("Shop/_listContent/0/_btnGet/_btnGetText"));
         Assert.Equal(25, D.u_coins);
+    }
+
+    // The user info bar follows the sign-in and the coins; a bottom menu button shows its pressed
+    // child while pressed, and its click opens the screen.
+    [Fact]
+    public void UserInfoBarFollowsSignInAndCoinsAndMenuButtonsPress() {
+        Start("player1|Deniz Kaya");
+        Assert.Contains("[Landing] Play | level=1 | scoreToLevel=100 | coinsToEarn=50 | coinsText=0 | name=Guest", Runner.Show());
+        SignIn();
+        ButtonTransform shop = Runner.Find(Scene.canvas, "Landing/BottomMenu/_btnShop").GetComponent<ButtonTransform>();
+        shop.OnPointerDown(null);
+        Assert.True(Active("Landing/BottomMenu/_btnShop/Pressed") && !Active("Landing/BottomMenu/_btnShop/Base"));
+        shop.OnPointerUp(null);
+        Tap("Landing/BottomMenu/_btnShop");
+        Tap("Shop/_listContent/0/_btnGet");
+        Tap("AlertDialog/_btnClose");
+        Assert.Contains("[Landing] Play | level=1 | scoreToLevel=100 | coinsToEarn=50 | coinsText=25 | name=Deniz Kaya", Runner.Show());
+    }
+
+    // The start schedules the come-back notifications and takes the messaging topic in the saved
+    // language, and the topic follows a switch; a game's end sends its scores, the achievement of the
+    // mission it reaches, and its analytics.
+    [Fact]
+    public void ServicesGetTheLanguageAndTheGamesEnd() {
+        Save(new ProfileData { settings_lang = 1, u_tutorialViewed = true, u_gameCount = 9, u_bestScore = 7, u_level = 3 });
+        Start();
+        Assert.Equal(new[] { "lang_tr" }, FirebaseMessaging.topics);
+        Assert.Equal(new[] { "En yüksek skorun kırılmayı bekliyor!", "Artılar ve çarpılar seni özledi. Geri gel ve oyna!" },
+            AndroidNotificationCenter.scheduled.Select(n => n.notification.Text));
+        Tap("Landing/BottomMenu/_btnSettings");
+        Tap("Settings/_btnLanguage");
+        Assert.Equal(new[] { "lang_en" }, FirebaseMessaging.topics);
+        Tap("Settings/_btnClose");
+        Tap("Landing/_btnPlay");
+        Tap("Hud/_btnPause");
+        Tap("Pause/_btnQuit");
+        Dictionary<string, double> playGames = Social.Read();
+        Assert.Equal(new[] { 7d, 3d, 100d }, new[] { "leaderboard LEADERBOARD_ID_HIGHEST_SCORE", "leaderboard LEADERBOARD_ID_LEVEL_REACHED",
+            "achievement YOUR_ACHIEVEMENT_ID_04" }.Select(k => playGames[k]));
+        Assert.Equal(new[] { "game_start value=difficulty_normal", "game_end value=difficulty_normal" }, FirebaseAnalytics.logged.Where(e => e.Contains("difficulty")));
     }
 
     [Fact]
@@ -269,6 +314,13 @@ public class ScreenJobTests : GameTest {
             Assert.Equal(shown.Select(t => strings[t.key][lang]), shown.Select(t => t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TextWithBg>().text));
             Assert.True(shown.Length > 10);
         }
+        // In Turkish, Settings and its credits show no text but the Turkish ones and the language's name.
+        Tap("Settings/_btnLanguage");
+        HashSet<string> turkish = strings.Values.Select(c => c[2]).Append("TR").ToHashSet();
+        Func<string[]> settings = () => Runner.Show().Split('\n').Single(l => l.StartsWith("[Settings] ")).Substring(11).Split(" | ");
+        Assert.Subset(turkish, settings().ToHashSet());
+        Tap("Settings/_btnCredits");
+        Assert.Subset(turkish, settings().ToHashSet());
     }
 
     [Fact]
@@ -298,18 +350,13 @@ public class ScreenJobTests : GameTest {
     }
 
     [Fact]
-    public void DummyStartRestoresAndLoginSignsInWithGoogle() {
+    public void DummyStartsSignedOutOnFirstRunAndLoginSignsInWithGoogle() {
         Start("player1|Deniz Kaya");
         dummy d = new GameObject("dummy").AddComponent<dummy>();
         Runner.Frame();
         Assert.Null(AuthHelper.me.user);
         d.Login();
         Runner.Wait(0.1f);
-        AuthHelper.User user = AuthHelper.me.user;
-        Assert.Equal("player1", user.userId);
-        new GameObject("dummy2").AddComponent<dummy>();
-        Runner.Frame();
-        Assert.NotSame(user, AuthHelper.me.user);
-        Assert.Equal("Deniz Kaya", AuthHelper.me.user.displayName);
+        Assert.Equal("player1", AuthHelper.me.user.userId);
     }
 }

@@ -15,7 +15,7 @@ namespace UnityEngine.Advertisements {
         internal static readonly List<string> shown = new List<string>();
 
         static Advertisement() {
-            Host.Resetting += () => { shown.Clear(); Banner.showing = null; };
+            Host.Resetting += () => shown.Clear();
         }
 
         public static bool IsReady(string placementId) {
@@ -29,12 +29,10 @@ namespace UnityEngine.Advertisements {
                 Host.Post(() => options.resultCallback(ShowResult.Finished));
         }
 
+        // Nothing is shown.
         public static class Banner {
-            // Test record: the placement id of the banner on screen, null when hidden.
-            internal static string showing;
-
-            public static void Show(string placementId) { showing = placementId; }
-            public static void Hide() { showing = null; }
+            public static void Show(string placementId) { }
+            public static void Hide() { }
         }
     }
 }

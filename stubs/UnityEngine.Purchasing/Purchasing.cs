@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP (not the real SDK): a store that sells the game's catalogue and answers
-// every purchase unpaid, unless a test sets UnityPurchasing.pays.
+// every purchase unpaid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,10 +36,7 @@ namespace UnityEngine.Purchasing {
     public enum PurchaseFailureReason { PaymentDeclined, ProductUnavailable }
     public enum PurchaseProcessingResult { Complete }
 
-    public class PurchaseEventArgs {
-        public Product purchasedProduct { get; }
-        internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
-    }
+    public class PurchaseEventArgs { }
 
     public interface IStoreController {
         ProductCollection products { get; }
@@ -54,13 +51,11 @@ namespace UnityEngine.Purchasing {
     }
 
     public static class UnityPurchasing {
-        // Test hook: purchases are paid while set; Host.Reset clears it.
-        internal static bool pays;
         // Test record: the product ids of every purchase asked for.
         internal static readonly List<string> purchases = new List<string>();
 
         static UnityPurchasing() {
-            Host.Resetting += () => { pays = false; purchases.Clear(); };
+            Host.Resetting += () => purchases.Clear();
         }
 
         public static void Initialize(IStoreListener listener, IEnumerable<Product> catalogue) {
@@ -83,8 +78,6 @@ namespace UnityEngine.Purchasing {
                 Host.Post(() => {
                     if (product == null)
                         _listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
-                    else if (pays)
-                        _listener.ProcessPurchase(new PurchaseEventArgs(product));
                     else
                         _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 });

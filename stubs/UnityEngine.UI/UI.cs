@@ -14,8 +14,6 @@ namespace UnityEngine.Events {
     public class UnityEvent {
         readonly List<UnityAction> _listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke() {
             foreach (UnityAction a in _listeners.ToList()) Host.Run(() => a());
         }
@@ -117,9 +115,9 @@ namespace UnityEngine.UI {
     }
 
     public struct ColorBlock {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public Color normalColor, highlightedColor, disabledColor;
         public static ColorBlock defaultColorBlock => new ColorBlock {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
+            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f),
             disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
         };
     }

@@ -70,20 +70,18 @@ namespace UnityEngine {
 
     public class Material : Object {
         Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-        Dictionary<string, float> _floats = new Dictionary<string, float>();
 
         public Material(string name) { this.name = name; SetColor("_Color", Color.white); }
         public Material(Material source) {
             name = source.name;
             _colors = new Dictionary<string, Color>(source._colors);
-            _floats = new Dictionary<string, float>(source._floats);
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string prop, Color c) => _colors[prop] = c;
         public Color GetColor(string prop) => _colors.TryGetValue(prop, out Color c) ? c : Color.clear;
-        public void SetFloat(string prop, float f) => _floats[prop] = f;
-        public float GetFloat(string prop) => _floats.TryGetValue(prop, out float f) ? f : 0;
+        // Nothing is drawn, so a float property has no reader.
+        public void SetFloat(string prop, float f) { }
 
         internal override Object CloneAsset() => new Material(this) { name = name + "(Clone)" };
     }
@@ -214,7 +212,6 @@ namespace UnityEngine {
         static bool verbose => !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DEBUG"));
         public static void Log(object message) { if (verbose) Console.Error.WriteLine(message); }
         public static void LogWarning(object message) => Log(message);
-        public static void LogError(object message) => Console.Error.WriteLine(message);
         public static void LogException(Exception e) {
             Host.errors.Add(e);
             Console.Error.WriteLine(e);

@@ -10,7 +10,6 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms {
     public interface ILocalUser {
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
@@ -75,9 +74,7 @@ namespace UnityEngine {
         }
 
         class LocalUser : ILocalUser {
-            public bool authenticated { get; private set; }
             public void Authenticate(Action<bool> callback) {
-                authenticated = true;
                 callback(true);
             }
         }
