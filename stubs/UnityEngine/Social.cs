@@ -26,10 +26,10 @@ namespace UnityEngine {
         internal static readonly List<string> shownUI = new List<string>();
 
         const string ACHIEVEMENT = "achievement ", BOARD = "leaderboard ";
-        static LocalUser _localUser = new LocalUser();
+        static readonly LocalUser _localUser = new LocalUser();
 
         static Social() {
-            Host.Resetting += () => { shownUI.Clear(); _localUser = new LocalUser(); };
+            Host.Resetting += () => shownUI.Clear();
         }
 
         public static ILocalUser localUser => _localUser;
