@@ -144,7 +144,7 @@ public class GameJobTests : GameTest {
         Start();
         D.u_level = level;
         D.u_remainingScore = remaining;
-        Play("++", "++");
+        Play("++.++", "++.++");
         Runner.Tap(0, 0);
         Runner.Tap(0, 0);
         Runner.Settle();
@@ -156,6 +156,14 @@ public class GameJobTests : GameTest {
         Tap("NewLevel/_btnClose");
         Assert.False(Runner.IsOpen("NewLevel"));
         Assert.False(Game.me.userDisabled);
+        // A second level-up shows the banner in full again.
+        D.u_remainingScore = 1;
+        Runner.Tap(3, 0);
+        Runner.Tap(3, 0);
+        Runner.Settle();
+        Transform banner = Runner.Find(Scene.canvas, "NewLevel");
+        Assert.Equal((1f, Vector3.one), (banner.GetComponent<CanvasGroup>().alpha, banner.localScale));
+        Tap("NewLevel/_btnClose");
         Swipe("right");
         Assert.Equal(1, D.pg_moveCount);
     }

@@ -114,6 +114,11 @@ public class ScreenJobTests : GameTest {
         Tap("Settings/_btnBack");
         Assert.True(Active("Settings/_itemsA") && Active("Settings/_btnCredits"));
         Assert.False(Active("Settings/_credits"));
+        // A back before the list has faded out keeps the list.
+        Click("Settings/_btnCredits");
+        Runner.Wait(0.2f);
+        Tap("Settings/_btnBack");
+        Assert.True(Active("Settings/_itemsA"));
     }
 
     [Fact]

@@ -40,7 +40,7 @@ namespace displayUtils
 			uvs[0] = new Vector2(0, 0);
 			uvs[1] = new Vector2(0, 1);
 			uvs[2] = new Vector2(1, 1);
-			uvs[3] = new Vector2(0, 1);
+			uvs[3] = new Vector2(1, 0);
 		}
 		/// <summary>
 		/// Radius comes from the pivot and width, so the arc assumes a square rect whose pivot sits

@@ -58,12 +58,12 @@ namespace ui.display {
 
         /// <summary>
         /// A null item means a row for the signed-in user outside the fetched board. It shows
-        /// "&gt;maxSize" and userScore.
+        /// "&gt;maxSize" and userScore. The rank is the board index when given, else the list index.
         /// </summary>
-        internal void Init(BoardServiceData.Item item, int listIndex, bool needSep = false, bool minReq = false, int maxSize = -1, string userScore = "-") {
+        internal void Init(BoardServiceData.Item item, int listIndex, bool needSep = false, bool minReq = false, int maxSize = -1, string userScore = "-", int boardIndex = -1) {
             gameObject.SetActive(true);
             if(item != null) {
-                int rank = listIndex;
+                int rank = boardIndex < 0 ? listIndex : boardIndex;
                 // The top three get a rank icon only when minReq is set, which the list passes
                 // when the board is large enough for prizes.
                 _numIco.SetActive((rank < 3) && minReq);

@@ -157,7 +157,7 @@ namespace ui.display {
                 if(i < itemCount) {
                     _items[i].Init(item[i], i, false, item.Count > data.minBoardGiftSize);
                 } else if(userIndex >= itemCount) {
-                    _items[i].Init(item[userIndex], i, true, item.Count > data.minBoardGiftSize);
+                    _items[i].Init(item[userIndex], i, true, item.Count > data.minBoardGiftSize, boardIndex: userIndex);
                     ShowSeperator(_items[i], i);
                 } else if(userWasShown == false && userIndex == -1 && AuthHelper.me.user != null && !_noData.activeSelf) {
                     _items[i].Init(null, i, true, false, data.maxBoardSize, (data.user == null || data.user.Count < 1) ? "-" : data.user[(int)_currentList].ToString());

@@ -21,6 +21,9 @@ namespace ui.screen
             game.Game.me.PauseGame(true);
             // Always shown without the navigation animation, whatever anim is.
             base.Show(false);
+            // The last hide left the banner scaled up and faded out.
+            _rectT.localScale = Vector3.one;
+            GetComponent<CanvasGroup>().alpha = 1;
             _levelText.text = _levelText.localized.Format(new string[] { DataManager.data.u_level.ToString() });
             SoundManager.me.PlayFX(_sound);
 

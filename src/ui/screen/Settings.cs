@@ -193,6 +193,8 @@ namespace ui.screen {
 			this._btnBack.gameObject.SetActive(false);
 			this._btnCredits.gameObject.SetActive(true);
 			
+			// A fade-out still running from ShowCredits would hide the list at its end.
+			this._itemsA.DOKill();
 			this._itemsA.gameObject.SetActive(true);
 			if ( ! noAnim) this._itemsA.DOFade(1f, ANIM_DUR_CREDITS);
 			else this._itemsA.alpha = 1f;
