@@ -68,8 +68,8 @@ namespace game {
             data.DataManager.data.pg_crossCounter = 0;
             Game.me.AddToCoins(-price);
             data.DataManager.data.pg_powerupPriceMul[0]++;
-            if (data.DataManager.data.pg_powerupPriceMul[0] > 5) {
-                data.DataManager.data.pg_powerupPriceMul[0] = 5;
+            if (data.DataManager.data.pg_powerupPriceMul[0] > Game.POWERUP_COST_MUL_MAX) {
+                data.DataManager.data.pg_powerupPriceMul[0] = Game.POWERUP_COST_MUL_MAX;
             }
             data.DataManager.data.pg_powerupUse++;
             data.DataManager.data.u_powerupUse++;
@@ -96,8 +96,8 @@ namespace game {
             // complete a cage and change the end-game warning.
             CheckChains(true, true);
             data.DataManager.data.pg_powerupPriceMul[idx]++;
-            if (data.DataManager.data.pg_powerupPriceMul[idx] > 5) {
-                data.DataManager.data.pg_powerupPriceMul[idx] = 5;
+            if (data.DataManager.data.pg_powerupPriceMul[idx] > Game.POWERUP_COST_MUL_MAX) {
+                data.DataManager.data.pg_powerupPriceMul[idx] = Game.POWERUP_COST_MUL_MAX;
             }
             data.DataManager.data.pg_powerupUse++;
             data.DataManager.data.u_powerupUse++;
@@ -156,7 +156,7 @@ namespace game {
 
             // State 1 restores a saved board; any other state starts fresh with up to six random
             // tiles, fewer when random positions repeat, since RandomItem skips occupied cells.
-            if (data.DataManager.data.pg_gameState == 1) {
+            if (data.DataManager.data.pg_gameState == (int)GAME_STATES.RUNNING) {
                 for (int i = 0; i < data.DataManager.data.pg_grid.Count; i++) {
                     data.ProfileData.PGGridItem itm = data.DataManager.data.pg_grid[i];
                     CreateItem(itm.col, itm.row, (entities.GridItem.TYPES)itm.type);
@@ -427,19 +427,19 @@ namespace game {
             if (cells[col, row].item) {
                 return;
             }
-            // Positive diff means more type 1 than type 2 on the board.
-            int diff = _typeIntensity[1] - _typeIntensity[2]; // only lines because crosses dont have a special type
-            // A gap of 2 or more forces the scarcer line type; otherwise Range(1, 3) picks type 1
-            // or 2 at random.
-            int rnd = diff >= TYPE_RND_DIFF_FACTOR ? TYPE_RND_DIFF_FACTOR : diff <= -TYPE_RND_DIFF_FACTOR ? 1 : UnityEngine.Random.Range(1, 3);
-            // Once the countdown passes the threshold the next tile becomes type 4 and the counter
+            // Positive diff means more Lines than VertLines on the board.
+            int diff = _typeIntensity[(int)entities.GridItem.TYPES.Line] - _typeIntensity[(int)entities.GridItem.TYPES.VertLine]; // only lines because crosses dont have a special type
+            // A gap of 2 or more forces the scarcer line type; otherwise Range(1, 3) picks Line or
+            // VertLine at random.
+            int rnd = diff >= TYPE_RND_DIFF_FACTOR ? (int)entities.GridItem.TYPES.VertLine : diff <= -TYPE_RND_DIFF_FACTOR ? (int)entities.GridItem.TYPES.Line : UnityEngine.Random.Range(1, 3);
+            // Once the countdown passes the threshold the next tile becomes a Cross and the counter
             // restarts; the opening board never gets one.
             if (data.DataManager.data.pg_crossCounter > Game.CROSS_COUNTDOWN && !firstRun) {
-                rnd = 4;
+                rnd = (int)entities.GridItem.TYPES.Cross;
                 data.DataManager.data.pg_crossCounter = 0;
             }
             CreateItem(col, row, (entities.GridItem.TYPES)rnd);
-            if(rnd == 4) {
+            if(rnd == (int)entities.GridItem.TYPES.Cross) {
                 CheckChains(true);
             }
         }

@@ -50,7 +50,7 @@ namespace ui.display
             if (cell.item) {
                 // Item alpha is 1 on reset or for the picked dot, 0.3 while none is picked and
                 // 0.15 for the others once one is picked.
-                float z = (reset || !_img.enabled) ? 1f : (cellDot == null ? 0.3f : 0.15f);
+                float z = (reset || !_img.enabled) ? 1f : (cellDot == null ? ui.screen.Hud.ALPHA_NOT_SELECTED : ui.screen.Hud.ALPHA_SELECTED);
                 if (cross || countdown)
                     _img.enabled = false;     
 
