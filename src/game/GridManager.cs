@@ -274,34 +274,34 @@ namespace game {
             // Collects every connected chained tile of the same type as the start item, the start
             // item included.
             List<entities.GridItem> items = ChainTreeLoop(item, new List<entities.GridItem>() { item });
-            // posMax tracks the left and top edges and posMin the right and bottom edges; after
-            // the loop and the half-cell shift their midpoint is where the score popup appears.
-            Vector2 posMax = items[0].transform.position, posMin = posMax;
+            // After the loop and the half-cell shift the midpoint of the two corners is where the
+            // score popup appears.
+            Vector2 topLeft = items[0].transform.position, bottomRight = topLeft;
             Vector2 tempPos;
             List<Vector2> bonusPos = new List<Vector2>();
             for (int i = 0; i < items.Count; i++) {
                 tempPos = items[i].transform.position;
-                if (tempPos.x < posMax.x) {
-                    posMax.x = tempPos.x;
+                if (tempPos.x < topLeft.x) {
+                    topLeft.x = tempPos.x;
                 }
-                if (tempPos.x > posMin.x) {
-                    posMin.x = tempPos.x;
+                if (tempPos.x > bottomRight.x) {
+                    bottomRight.x = tempPos.x;
                 }
-                if (tempPos.y > posMax.y) {
-                    posMax.y = tempPos.y;
+                if (tempPos.y > topLeft.y) {
+                    topLeft.y = tempPos.y;
                 }
-                if (tempPos.y < posMin.y) {
-                    posMin.y = tempPos.y;
+                if (tempPos.y < bottomRight.y) {
+                    bottomRight.y = tempPos.y;
                 }
                 tempPos.x += 0.5f;
                 tempPos.y -= 0.5f;
                 bonusPos.Add(utils.Utils.WorldToCanvasPoint(tempPos));
                 items[i].chain.Explode();
             }
-            posMax.x++;
-            posMax.y--;
-            // Linked cages pay a 1.5x bonus, rounded: 2 tiles give 3, 3 give 5 (4.5 rounds to even
-            // 4? RoundToInt(4.5) is 4), 4 give 6.
+            topLeft.x++;
+            topLeft.y--;
+            // Linked cages pay a 1.5x bonus, rounded: 2 tiles give 3, 3 give 4 (4.5 rounds to even),
+            // 4 give 6.
             int chain = items.Count > 1 ? Mathf.RoundToInt(items.Count * 1.5f) : items.Count;
             if(item.type == entities.GridItem.TYPES.Plus) {
                 data.DataManager.data.pg_cagePlusPop += items.Count;
@@ -309,7 +309,7 @@ namespace game {
                 // Plus cages give coins and four times that as score; Cross cages give double
                 // coins and no score.
                 Game.me.AddToCoins(chain, bonusPos);
-                Game.me.AddToScore(chain * 4, utils.Utils.WorldToCanvasPoint(Vector2.Lerp(posMin, posMax, 0.5f)));
+                Game.me.AddToScore(chain * 4, utils.Utils.WorldToCanvasPoint(Vector2.Lerp(bottomRight, topLeft, 0.5f)));
             }
             else if (item.type == entities.GridItem.TYPES.Cross) {
                 data.DataManager.data.pg_cageCrossPop += items.Count;

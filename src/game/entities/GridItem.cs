@@ -44,7 +44,7 @@ namespace game.entities
 
 		private Transform _tLine, _tVLine, _tPlus, _tCross;
 		private Tweener _tw;
-		private Vector3 _orjS;
+		private Vector3 _defScale;
 
 		/// <summary>
 		/// Runs once per pooled instance, so per-item setup such as the cloned material is not
@@ -54,7 +54,7 @@ namespace game.entities
 		{
 			base.PoolAwake();
 			transform.localPosition = Vector2.zero;
-			_orjS = transform.localScale;
+			_defScale = transform.localScale;
 
 			_tLine = transform.Find("Line");
 			_tVLine = transform.Find("VertLine");

@@ -127,37 +127,37 @@ namespace ui.display {
             // entries.
             _txtAward.text = data.giftAmounts[(int)_currentList].ToString();
             _baseItem.transform.parent.gameObject.SetActive(true);
-            List<BoardServiceData.Item> item = null;
+            List<BoardServiceData.Item> board = null;
             switch(_currentList) {
                 case LIST_TYPE.Daily: {
-                        item = data.board0;
+                        board = data.board0;
                         break;
                     }
                 case LIST_TYPE.Weekly: {
-                        item = data.board1;
+                        board = data.board1;
                         break;
                     }
                 case LIST_TYPE.Monthly: {
-                        item = data.board2;
+                        board = data.board2;
                         break;
                     }
             }
 
             // Capped at the pool size minus one. For example, 25 entries give 10 rows, and an
             // empty or null board gives 0.
-            int itemCount = (item == null) ? 0 : ((item.Count > (_items.Count-1)) ? _items.Count-1 : item.Count);
+            int itemCount = (board == null) ? 0 : ((board.Count > (_items.Count-1)) ? _items.Count-1 : board.Count);
             // The result is -1 when nobody is signed in, the board is null, or the user is not on
             // it.
-            int userIndex = item?.FindIndex(boardItem => { return AuthHelper.me.user != null && boardItem.uid == AuthHelper.me.user.userId; }) ?? -1;
+            int userIndex = board?.FindIndex(boardItem => { return AuthHelper.me.user != null && boardItem.uid == AuthHelper.me.user.userId; }) ?? -1;
             Main.Log(itemCount + " : " + userIndex);
             _itemSep.gameObject.SetActive(false);
             _noData.SetActive((itemCount < 1));
             bool userWasShown = false;
             for(int i = 0; i < _items.Count; i++) {
                 if(i < itemCount) {
-                    _items[i].Init(item[i], i, false, item.Count > data.minBoardGiftSize);
+                    _items[i].Init(board[i], i, false, board.Count > data.minBoardGiftSize);
                 } else if(userIndex >= itemCount) {
-                    _items[i].Init(item[userIndex], i, true, item.Count > data.minBoardGiftSize, boardIndex: userIndex);
+                    _items[i].Init(board[userIndex], i, true, board.Count > data.minBoardGiftSize, boardIndex: userIndex);
                     ShowSeperator(_items[i], i);
                 } else if(userWasShown == false && userIndex == -1 && AuthHelper.me.user != null && !_noData.activeSelf) {
                     _items[i].Init(null, i, true, false, data.maxBoardSize, (data.user == null || data.user.Count < 1) ? "-" : data.user[(int)_currentList].ToString());

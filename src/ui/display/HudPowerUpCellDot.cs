@@ -32,12 +32,12 @@ namespace ui.display
                 GetComponent<Button>().onClick.AddListener(onSelect);
         }
 
-        internal void SetActive(bool cross = false, bool crossdown = false) {
-            // Crossdown always hides the dot. Otherwise cross mode shows only cells holding a
+        internal void SetActive(bool cross = false, bool countdown = false) {
+            // Countdown always hides the dot. Otherwise cross mode shows only cells holding a
             // Cross item and normal mode shows only filled non-Cross cells. Empty cells always
             // stay hidden.
-            gameObject.SetActive((!crossdown && cross && cell.item && cell.item.type == GridItem.TYPES.Cross)
-                || (!crossdown && !cross && cell.item && cell.item.type != GridItem.TYPES.Cross));
+            gameObject.SetActive((!countdown && cross && cell.item && cell.item.type == GridItem.TYPES.Cross)
+                || (!countdown && !cross && cell.item && cell.item.type != GridItem.TYPES.Cross));
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace ui.display
             if (cell.item) {
                 // Item alpha is 1 on reset or for the picked dot, 0.3 while none is picked and
                 // 0.15 for the others once one is picked.
-                float z = (reset || !_img.enabled) ? 1f : (cellDot == null ? ui.screen.Hud.ALPHA_NOT_SELECTED : ui.screen.Hud.ALPHA_SELECTED);
+                float alpha = (reset || !_img.enabled) ? 1f : (cellDot == null ? ui.screen.Hud.ALPHA_NOT_SELECTED : ui.screen.Hud.ALPHA_SELECTED);
                 if (cross || countdown)
                     _img.enabled = false;     
 
@@ -61,12 +61,12 @@ namespace ui.display
                     // In cross or countdown mode only a picked Cross keeps full alpha; with none
                     // picked, cross mode (not countdown) shows every Cross fully.
                     if (cellDot != null)
-                        z = cellDot.cell.item.type == GridItem.TYPES.Cross && cellDot == this ? 1f : z;
+                        alpha = cellDot.cell.item.type == GridItem.TYPES.Cross && cellDot == this ? 1f : alpha;
                     else if (!countdown)
-                        z = cell.item.type == GridItem.TYPES.Cross ? 1f : z;
+                        alpha = cell.item.type == GridItem.TYPES.Cross ? 1f : alpha;
                 }
 
-                cell.item.SetAlpha(z, ANIM_DUR_FADE);
+                cell.item.SetAlpha(alpha, ANIM_DUR_FADE);
             }
 
             // The background follows the dot image, so a hidden dot shows no background.

@@ -73,13 +73,14 @@ namespace ui.screen
             RectTransform baseCell = _cellDots.GetChild(0) as RectTransform;
             baseCell.gameObject.SetActive(false);
             _cellDotList = new HudPowerUpCellDot[game.Game.grid.size, game.Game.grid.size];
-            for (int r = 0; r < game.Game.grid.size; r++)
+            for (int col = 0; col < game.Game.grid.size; col++)
             {
-                for (int c = 0; c < game.Game.grid.size; c++)
+                for (int row = 0; row < game.Game.grid.size; row++)
                 {
-                    // Dots are indexed [row, column]; a 6 by 6 grid gives 36 clones.
-                    _cellDotList[r, c] = Instantiate(baseCell, _cellDots).GetComponent<HudPowerUpCellDot>();
-                    _cellDotList[r, c].Init(r, c, OnCellSelected);
+                    // Dots are indexed [column, row] as the grid's cells are; a 6 by 6 grid gives
+                    // 36 clones.
+                    _cellDotList[col, row] = Instantiate(baseCell, _cellDots).GetComponent<HudPowerUpCellDot>();
+                    _cellDotList[col, row].Init(col, row, OnCellSelected);
                 }
             }
             Destroy(baseCell.gameObject);
@@ -337,11 +338,11 @@ namespace ui.screen
 
             // Dots are configured per mode before the overlay is shown and board input is turned
             // off.
-            for (int r = 0; r < game.Game.grid.size; r++)
+            for (int col = 0; col < game.Game.grid.size; col++)
             {
-                for (int c = 0; c < game.Game.grid.size; c++)
+                for (int row = 0; row < game.Game.grid.size; row++)
                 {
-                    _cellDotList[r, c].SetActive(cross, countdown);
+                    _cellDotList[col, row].SetActive(cross, countdown);
                 }
             }
             _cellDots.gameObject.SetActive(true);
@@ -386,11 +387,11 @@ namespace ui.screen
             // pick, or ALPHA_SELECTED with one.
             float endVal = reset ? 1f : cellDot == null ? ALPHA_NOT_SELECTED : ALPHA_SELECTED;
             (_cellDotList[0, 0].cell.GetComponent<SpriteRenderer>()).sharedMaterial.DOFade(endVal, ANIM_DUR_FADE);
-            for (int r = 0; r < game.Game.grid.size; r++)
+            for (int col = 0; col < game.Game.grid.size; col++)
             {
-                for (int c = 0; c < game.Game.grid.size; c++)
+                for (int row = 0; row < game.Game.grid.size; row++)
                 {
-                    _cellDotList[r, c].SetHighlight(cellDot, _powerUpRemoveACross.choosing, _powerUpCrossCountdown.selecting, reset);
+                    _cellDotList[col, row].SetHighlight(cellDot, _powerUpRemoveACross.choosing, _powerUpCrossCountdown.selecting, reset);
                 }
             }
         }

@@ -42,12 +42,12 @@ namespace ui.screen
         /// Builds five rows per call, then schedules the next batch 0.05 s later to spread the work
         /// over frames; stops after the last mission.
         /// </summary>
-        void CreationTask(int e)
+        void CreationTask(int start)
         {
-            int uB = e + 5;
+            int end = start + 5;
             Transform tmp;
             int i = 0;
-            for (i = e; i < uB; i++)
+            for (i = start; i < end; i++)
             {
                 tmp = Instantiate(_baseItem, _listContent);
                 tmp.GetComponent<MissionListItem>().Init(MissionManager.list[i]);
