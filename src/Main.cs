@@ -51,13 +51,13 @@ internal class Main : MonoBehaviour {
                 _firstInternetCheck = false;
                 // FinalStart runs once, at the end of the frame in which the first check result
                 // arrives.
-                Utils.WaitFrameEndAndRun(new UnityEngine.Events.UnityAction(() => { FinalStart(); }), this);
+                Utils.WaitFrameEndAndRun(FinalStart, this);
             } else if(lastValue != hasInternet) {
                 OnInternetChanged(hasInternet);
             }
             // The next check is scheduled only after a result arrives, so checks run one after
             // another rather than overlapping.
-            Utils.WaitAndRun(10, new UnityEngine.Events.UnityAction(CheckInternet), this);
+            Utils.WaitAndRun(10, CheckInternet, this);
         };
 
         // Skips the request when the device reports no network and reports offline straight away.

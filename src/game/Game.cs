@@ -174,10 +174,7 @@ namespace game
     /// 800.
     /// </summary>
     internal int CalculateLevelScore (int level) {
-      level += 1;
-      var tempScore =  Mathf.Pow(level-1, LEVEL_XP_THRESHOLD) * BASE_SCORE_LEVEL;
-      var score = Mathf.RoundToInt(tempScore);
-      return score;
+      return Mathf.RoundToInt(Mathf.Pow(level, LEVEL_XP_THRESHOLD) * BASE_SCORE_LEVEL);
     }
 
     /// <summary>

@@ -23,8 +23,7 @@ namespace game.entities
 			gameObject.SetActive(true);
 
 			// Cells are one unit apart, with rows growing downward from the grid start.
-			Vector3 p = new Vector3(Game.grid.startPos.x + col, -Game.grid.startPos.y - row, 0);
-			transform.localPosition = p;
+			transform.localPosition = new Vector3(Game.grid.startPos.x + col, -Game.grid.startPos.y - row, 0);
 		}
 		internal void SetItem(GridItem item)
 		{

@@ -62,7 +62,7 @@ namespace game.entities
 			_tCross = transform.Find("Cross");
 
 			//clone material to support item animations
-			Material mat = Instantiate(_itemMaterial) as Material;
+			Material mat = Instantiate(_itemMaterial);
 			SpriteRenderer[] srList = GetComponentsInChildren<SpriteRenderer>();
 			for(int i=0; i<srList.Length; i++)
 			{

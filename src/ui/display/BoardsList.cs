@@ -189,10 +189,9 @@ namespace ui.display {
                 if(!_txtTimer.gameObject.activeSelf) {
                     _txtTimer.gameObject.SetActive(true);
                 }
-                DateTime expireDate;
                 DateTime updateDate = DateTime.Parse(data.dates[(int)_currentList]);
                 // Periods are fixed at 1, 7 or 30 days after the parsed update date.
-                expireDate = updateDate.AddDays((_currentList == LIST_TYPE.Monthly) ? 30 : ((_currentList == LIST_TYPE.Weekly) ? 7 : 1));
+                DateTime expireDate = updateDate.AddDays((_currentList == LIST_TYPE.Monthly) ? 30 : ((_currentList == LIST_TYPE.Weekly) ? 7 : 1));
                 // Example: expiry at 10:00, server time 09:00 received 20 minutes ago, so 40
                 // minutes remain.
                 TimeSpan remaining = expireDate - serverTime.Value - (DateTime.UtcNow - _serverTimeSync);

@@ -117,7 +117,7 @@ namespace ui.screen
 
             CancelSelection();
             EndGameWarning(false);
-            (_cellDotList[0, 0].cell.GetComponent<SpriteRenderer>()).sharedMaterial.color = Color.white;
+            _cellDotList[0, 0].cell.GetComponent<SpriteRenderer>().sharedMaterial.color = Color.white;
         }
 
         internal void EndGameWarning(bool b)
@@ -386,7 +386,7 @@ namespace ui.screen
             // reset restores full opacity; otherwise the board fades to ALPHA_NOT_SELECTED with no
             // pick, or ALPHA_SELECTED with one.
             float endVal = reset ? 1f : cellDot == null ? ALPHA_NOT_SELECTED : ALPHA_SELECTED;
-            (_cellDotList[0, 0].cell.GetComponent<SpriteRenderer>()).sharedMaterial.DOFade(endVal, ANIM_DUR_FADE);
+            _cellDotList[0, 0].cell.GetComponent<SpriteRenderer>().sharedMaterial.DOFade(endVal, ANIM_DUR_FADE);
             for (int col = 0; col < game.Game.grid.size; col++)
             {
                 for (int row = 0; row < game.Game.grid.size; row++)

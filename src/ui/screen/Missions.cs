@@ -83,7 +83,7 @@ namespace ui.screen
         {
             OrderChildren();
             // Scrolls back to the top after reordering.
-            _listContent.transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+            _listContent.anchoredPosition = Vector2.zero;
             int reached = MissionManager.GetReachedCount();
             int unclaimed = MissionManager.GetUnclaimedCount();
             _listNum.text = (unclaimed > 0 ? "<color=#00d9a8>" + reached + "</color>" : reached.ToString()) + "/" + MissionManager.list.Count;

@@ -49,7 +49,7 @@ namespace ui.screen {
 
 					this._listCreated = true;
 
-					(this._listContent.GetChild(0).GetComponent<ShopListItem>()).Init(
+					this._listContent.GetChild(0).GetComponent<ShopListItem>().Init(
 						IAPHelper.me.products.WithID("coin_ads")
 					);
 

@@ -56,7 +56,7 @@ namespace ui.screen {
 			);
 
 			// Only horizontal swipes are used for paging.
-			Utils.FlagSet<SwipeHelper.DIR>(ref this._swipeHelper.lockedDirs, SwipeHelper.DIR.Top | SwipeHelper.DIR.Bottom, false);
+			Utils.FlagSet(ref this._swipeHelper.lockedDirs, SwipeHelper.DIR.Top | SwipeHelper.DIR.Bottom, false);
 		}
 
 		private void Swipe(SwipeHelper.DIR dir, SwipeHelper.STATE state, Vector2 diff) {
@@ -114,8 +114,8 @@ namespace ui.screen {
 			this._currentStep = step;
 
 			// Locks swiping past the last step and before the first.
-			Utils.FlagSet<SwipeHelper.DIR>(ref this._swipeHelper.lockedDirs, SwipeHelper.DIR.Left, this._currentStep < this._steps.Length-1 );
-			Utils.FlagSet<SwipeHelper.DIR>(ref this._swipeHelper.lockedDirs, SwipeHelper.DIR.Right, this._currentStep > 0 );
+			Utils.FlagSet(ref this._swipeHelper.lockedDirs, SwipeHelper.DIR.Left, this._currentStep < this._steps.Length-1 );
+			Utils.FlagSet(ref this._swipeHelper.lockedDirs, SwipeHelper.DIR.Right, this._currentStep > 0 );
 			
 			for (int i=0; i < this._steps.Length; i++) {
 				
