@@ -41,8 +41,8 @@ namespace game {
         internal static void Init() {
             // Add all mission items
             list = new List<MissionItem>();
-            // Arguments appear to be id, type, reward and target; ids repeat across types, so a
-            // mission is identified by id and type together.
+            // Arguments are index, type, coin reward, target and achievement id; indexes repeat
+            // across types, and MissionItem packs the type into the id.
             list.Add(new MissionItem(1, TYPES.TOT_SCORE, 20, 100, "YOUR_ACHIEVEMENT_ID_01"));
             list.Add(new MissionItem(2, TYPES.TOT_SCORE, 30, 250));
             list.Add(new MissionItem(3, TYPES.TOT_SCORE, 50, 750));
@@ -189,8 +189,7 @@ namespace game {
         }
 
         /// <summary>
-        /// Matches on id only, so two missions sharing an id but differing in type resolve to the
-        /// same record.
+        /// The id holds the mission's type as well, so it alone finds the record.
         /// </summary>
         internal static data.ProfileData.MissionsItem GetUserMissionById(int id) {
             for(int i = 0; i < data.DataManager.data.u_missions.Count; i++) {
