@@ -154,7 +154,7 @@ namespace game {
             // One counter per tile type, indexed by the enum's integer value.
             _typeIntensity = new int[Enum.GetNames(typeof(entities.GridItem.TYPES)).Length];
 
-            // State 1 restores a saved board; any other state starts fresh with up to six random
+            // A running state restores a saved board; any other starts fresh with up to six random
             // tiles, fewer when random positions repeat, since RandomItem skips occupied cells.
             if (data.DataManager.data.pg_gameState == (int)GAME_STATES.RUNNING) {
                 for (int i = 0; i < data.DataManager.data.pg_grid.Count; i++) {
